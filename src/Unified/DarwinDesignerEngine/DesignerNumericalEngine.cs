@@ -55,6 +55,47 @@ namespace Syrofen.Water.Darwin.Designer.Engine.Domain
              
         #region Methods
 
+        protected override void RunCalculation(INumericalEngineInput engineInput)
+        {
+            if (NumericalEngineTypeName == nameof(DarwinDesignerCostEngine))
+            {
+                RunDesignerCostRun(engineInput, engineInput.RunID, engineInput.ScenarioID);
+            }
+            else
+            {
+                RunDesignerRun(engineInput.RunID);
+            }
+        }
+
+        private void RunDesignerRun(int designerRunId)
+        {
+            IDarwinDesignerEngine designerEngine = new DarwinDesignerEngine();
+
+            try
+            {
+                m_progressCallbacks?.InitializeSingleRun(1);
+                designerEngine.Open( m_progressCallbacks, DomainDataSet, designerRunId, DesignerResultDataConnection.InputFileName(DomainDataSet, designerRunId) );
+            }
+            catch (Exception)
+            {
+                designerEngine.Close();
+                OnCalculationFinished(EventArgs.Empty);
+                throw;
+            }
+
+            try
+            {
+                RunBasicDesign( designerEngine,
+                                DesignerResultDataConnection.InputFileName(DomainDataSet, designerRunId),
+                                DesignerResultDataConnection.ReportFileName(DomainDataSet, designerRunId),
+                                DesignerResultDataConnection.OutputFileName(DomainDataSet, designerRunId) );
+            }
+            finally
+            {
+                designerEngine.Close();
+            }
+        }
+
         private void RunBasicDesign ( IDarwinDesignerEngine designerEngine,
                                       string inputFileName,
                                       string reportFileName,
@@ -115,7 +156,7 @@ namespace Syrofen.Water.Darwin.Designer.Engine.Domain
         /// Sets the progress callback.
         /// </summary>
         /// <value>The progress callback.</value>
-        public override IDarwinDesignerEngineProgressCallbacks ProgressCallback
+        public IDarwinDesignerEngineProgressCallbacks ProgressCallback
         {
             set
             {
@@ -126,7 +167,7 @@ namespace Syrofen.Water.Darwin.Designer.Engine.Domain
         /// <summary>
         /// Setting this value = true will cause Darwin Designer Cost to use the diameters in the optimal scenario.
         /// </summary>
-        public override bool UseScenarioDiameters
+        public bool UseScenarioDiameters
         {
             [param: MarshalAs(UnmanagedType.U1)]
             set
@@ -169,21 +210,26 @@ namespace Syrofen.Water.Darwin.Designer.Engine.Domain
             }
         }
 
-        public override void SetDesignerLicensingInfo(LicensingFacade.License license)
+        public void LoadBoundaryConditionsFromModel(int designEventId, int timeStep)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetDesignerLicensingInfo(LicensingFacade.License license)
         {
             m_designerLicense = license;
         }
 
-        public override void SetWaterLicensingInfo(LicensingFacade.License license)
+        public void SetWaterLicensingInfo(LicensingFacade.License license)
         {
             m_waterLicense = license;
         }
         
         #region IDesignerNumericalEngine Members
         
-        public override event EventHandler EngineSimulationStarted;
+        public event EventHandler EngineSimulationStarted;
 
-        public override event EventHandler EngineSimulationFinished;
+        public event EventHandler EngineSimulationFinished;
 
         #endregion
     }
