@@ -7,6 +7,7 @@ using Syrofen.Domain.ModelingObjects;
 using Syrofen.Support.Support;
 using Syrofen.Calculations.Support;
 using Syrofen.Calculations.Pressure.NumericalEngine;
+using Syrofen.Calculations.Pressure.Domain;
 using Syrofen.Water.Darwin.Designer.Engine;
 using LicensingFacade = Syrofen.LicensingFacade;
 using Syrofen.Water.Darwin.Designer.Engine.Cost;
@@ -212,7 +213,20 @@ namespace Syrofen.Water.Darwin.Designer.Engine.Domain
 
         public void LoadBoundaryConditionsFromModel(int designEventId, int timeStep)
         {
-            throw new NotImplementedException();
+            IPressureEngine pressureEngine = new PressureEngine(DomainDataSet);
+            pressureEngine.Calculate(timeStep);
+
+            ICollectionFieldListManager observedBoundariesCollection = DomainDataSet.CollectionFieldListManager("DesignEventObservedBoundaries", "DesignEventID", designEventId);
+            IField targetElementTypeField = observedBoundariesCollection.Field("DesignBoundaryTargetElementType");
+            IField elementIdField = observedBoundariesCollection.Field("DesignBoundaryElementID");
+
+            for (int collectionIndex = 0; collectionIndex < observedBoundariesCollection.Count; collectionIndex++)
+            {
+                if (Enum.Parse<DesignTargetElementType>(targetElementTypeField.GetValue(collectionIndex).ToString()) == DesignTargetElementType.Pipe)
+                {
+                    LoadPipeStatus(pressureEngine, observedBoundariesCollection, collectionIndex, Convert.ToInt32(elementIdField.GetValue(collectionIndex), CultureInfo.InvariantCulture));
+                }
+            }
         }
 
         public void SetDesignerLicensingInfo(LicensingFacade.License license)
