@@ -71,11 +71,12 @@ namespace Syrofen.Water.Darwin.Designer.Engine.Domain
         private void RunDesignerRun(int designerRunId)
         {
             IDarwinDesignerEngine designerEngine = new DarwinDesignerEngine();
+            string inputFileName = DesignerResultDataConnection.InputFileName(DomainDataSet, designerRunId);
 
             try
             {
                 m_progressCallbacks?.InitializeSingleRun(1);
-                designerEngine.Open( m_progressCallbacks, DomainDataSet, designerRunId, DesignerResultDataConnection.InputFileName(DomainDataSet, designerRunId) );
+                designerEngine.Open( m_progressCallbacks, DomainDataSet, designerRunId, inputFileName );
             }
             catch (Exception)
             {
@@ -87,7 +88,7 @@ namespace Syrofen.Water.Darwin.Designer.Engine.Domain
             try
             {
                 RunBasicDesign( designerEngine,
-                                DesignerResultDataConnection.InputFileName(DomainDataSet, designerRunId),
+                                inputFileName,
                                 DesignerResultDataConnection.ReportFileName(DomainDataSet, designerRunId),
                                 DesignerResultDataConnection.OutputFileName(DomainDataSet, designerRunId) );
             }
