@@ -13,7 +13,7 @@ namespace Syrofen.Water.Darwin.Designer.Engine.Domain.Tests
     /// <summary>A small model in a folder of its own, loaded into the host data set as the host would.</summary>
     public abstract class TestModel : IDisposable
     {
-        private const string Model = @"
+        protected const string Model = @"
 [Pipe]
 ID Length Diameter Flow  Status
 1  100    0.2      0.02  0
