@@ -351,7 +351,12 @@ namespace Syrofen.Domain.ModelingObjects
 
         public int Count
         {
-            get { return m_table.Select(m_rowFilter).Length; }
+            get { return Rows().Length; }
+        }
+
+        private DataRow[] Rows()
+        {
+            return m_table.Select(m_rowFilter);
         }
 
         public IField Field(string fieldName)
@@ -372,12 +377,12 @@ namespace Syrofen.Domain.ModelingObjects
 
             public object GetValue(int index)
             {
-                return m_collection.m_table.Select(m_collection.m_rowFilter)[index][m_column];
+                return m_collection.Rows()[index][m_column];
             }
 
             public void SetValue(int index, object value)
             {
-                m_collection.m_table.Select(m_collection.m_rowFilter)[index][m_column] = value;
+                m_collection.Rows()[index][m_column] = value;
             }
         }
     }
