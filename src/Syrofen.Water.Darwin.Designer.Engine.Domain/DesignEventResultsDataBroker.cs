@@ -18,7 +18,7 @@ public class DesignEventResultsDataBroker : DesignerResultRecordDataBrokerBase
   #region Factory Methods
 
   public DesignEventResultsDataBroker(IResultDataConnection resultDataConnection)
-    : base(resultDataConnection, "CalibOptimizedRunResults")
+    : base(resultDataConnection, "DesignEventResults")
   {
   }
 

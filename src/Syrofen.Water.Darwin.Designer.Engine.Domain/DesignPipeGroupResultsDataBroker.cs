@@ -18,7 +18,7 @@ public class DesignPipeGroupResultsDataBroker : DesignerResultRecordDataBrokerBa
   #region Factory Methods
 
   public DesignPipeGroupResultsDataBroker(IResultDataConnection resultDataConnection)
-    : base(resultDataConnection, "CalibOptimizedRunResults")
+    : base(resultDataConnection, "DesignPipeGroupResults")
   {
   }
 

@@ -17,7 +17,7 @@ public class DesignRehabGroupResultsDataBroker : DesignerResultRecordDataBrokerB
   #region Factory Methods
 
   public DesignRehabGroupResultsDataBroker(IResultDataConnection resultDataConnection)
-    : base(resultDataConnection, "CalibOptimizedRunResults")
+    : base(resultDataConnection, "DesignRehabGroupResults")
   {
   }
 

@@ -16,7 +16,7 @@ public class DesignSolutionResultsDataBroker : DesignerResultRecordDataBrokerBas
   #region Factory Methods
 
   public DesignSolutionResultsDataBroker(IResultDataConnection resultDataConnection)
-    : base(resultDataConnection, "CalibOptimizedRunResults")
+    : base(resultDataConnection, "DesignSolutionResults")
   {
   }
 
