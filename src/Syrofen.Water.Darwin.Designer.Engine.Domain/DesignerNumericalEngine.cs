@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Globalization;
 
 using Syrofen.Domain;
@@ -171,7 +170,6 @@ namespace Syrofen.Water.Darwin.Designer.Engine.Domain
         /// </summary>
         public bool UseScenarioDiameters
         {
-            [param: MarshalAs(UnmanagedType.U1)]
             set
             {
                 m_useScenarioDiameters = value;

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 using Syrofen.Domain;
 using Syrofen.Calculations.Pressure.Domain;
@@ -15,7 +14,7 @@ namespace Syrofen.Water.Darwin.Designer.Engine.Domain
         void LoadBoundaryConditionsFromModel(int designEventId, int timeStep);
 
         bool UseScenarioDiameters
-        { [param: MarshalAs(UnmanagedType.U1)] set; }
+        { set; }
 
         void SetDesignerLicensingInfo(License license);
         void SetWaterLicensingInfo(License license);
