@@ -89,7 +89,7 @@ public sealed class DesignerResultDataConnection : ResultDataConnectionBase
 
   public sealed override bool HasResults(int designerRunID)
   {
-    return ( m_readers != null && m_readers.Contains(designerRunID) ? true : File.Exists(OutputFileName(DomainDataSet, designerRunID)));
+    return (m_readers != null && m_readers.Contains(designerRunID)) || File.Exists(OutputFileName(DomainDataSet, designerRunID));
   }
 
   public sealed override bool IsActive(int designerRunID)
