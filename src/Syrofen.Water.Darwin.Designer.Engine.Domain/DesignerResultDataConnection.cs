@@ -103,8 +103,8 @@ public sealed class DesignerResultDataConnection : ResultDataConnectionBase
     HmIDCollection connIDs = ResultConnectionIDs();
     for (int i = 0; i < connIDs.Count; i++)
     {
-      int calibConnID = connIDs[i];
-      string filePathAndFileName = GetFileName(databasePathAndFileName, GetConnectionType(DomainDataSet), DomainDataSet.Id, calibConnID, "xpt", true);
+      int connID = connIDs[i];
+      string filePathAndFileName = GetFileName(databasePathAndFileName, GetConnectionType(DomainDataSet), DomainDataSet.Id, connID, "xpt", true);
       string[] matchingFiles = Directory.GetFiles(Path.GetDirectoryName(filePathAndFileName), Path.GetFileName(filePathAndFileName));
       resultPathAndFileNames = ArrayLibrary.Combine(resultPathAndFileNames, matchingFiles);
     }
